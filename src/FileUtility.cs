@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+/// <summary>
+/// Utility for file and path operations
+/// </summary>
+public static class FileUtility
+{
+    public static string ReadAllText(string filename)
+    {
+        string result;
+
+        try
+        {
+            using (StreamReader stream = new StreamReader(filename))
+            {
+                result = stream.ReadToEnd();
+                stream.Close();
+            }
+        }
+        catch (Exception)
+        {
+            result = string.Empty;
+        }
+
+        return result;
+    }
+
+    public static List<string> ReadAllLines(string filename)
+    {
+        try
+        {
+            List<string> result = new List<string>();
+
+            using (StreamReader stream = new StreamReader(filename))
+            {
+                string line;
+                while ((line = stream.ReadLine()) != null)
+                {
+                    result.Add(line);
+                }
+            }
+
+            return result;
+        }
+        catch (Exception)
+        {
+            return null;
+        }
+    }
+
+    public static void WriteAllText(string path, string content)
+    {
+        try
+        {
+            using (StreamWriter stream = File.CreateText(path))
+            {
+                stream.Write(content);
+                stream.Close();
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PracticeButtonController : BaseButtonController
+{
+    protected override void OnButtonClicked()
+    {
+        base.OnButtonClicked();
+        Application.LoadLevel("PlayScene");
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class QuitMultiplayerModeButtonController : BaseButtonController
+{
+    public bool NeedSendLeaveMessage { get; set; }
+
+    public bool IsHost { get; set; }
+
+    protected override void OnButtonClicked()
+    {
+        base.OnButtonClicked();
+        var playScene = FindObjectOfType<PlaySceneController>();
+        if (IsHost)
+            playScene.ShowAndWarmUp();
+        else
+            playScene.ReturnToMenu();
+    }
+}

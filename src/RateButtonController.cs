@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class RateButtonController : BaseButtonController
+{
+	protected override void OnButtonClicked()
+	{
+		base.OnButtonClicked();
+        StaticInterop.RatingGame();
+	}
+}

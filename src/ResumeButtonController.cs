@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ResumeButtonController : BaseButtonController
+{
+    protected override void OnButtonClicked()
+    {
+        base.OnButtonClicked();
+        var playSceneController = FindObjectOfType<PlaySceneController>();
+        if (playSceneController != null)
+        {
+            playSceneController.ResumeGame(false);
+        }
+        FindObjectOfType<EcoTools>().CloseBannerAds();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[RequireComponent(typeof(SpriteRenderer))]
+public class TextureLocalizationManager : MonoBehaviour
+{
+    public string Key;
+
+    void Awake()
+    {
+    }
+}
