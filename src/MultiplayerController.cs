@@ -72,6 +72,7 @@ public class MultiplayerController : MonoBehaviour
         IsHost = true;
 
         _playSceneController.HideAndFreeze();
+        _sceneManager.ShowWaitingPopup("Waiting for another player...", true);
         StartServer();
         _udpSender.BeginSendScanMessage();
     }

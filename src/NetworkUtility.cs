@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
 
@@ -8,6 +10,7 @@ public class NetworkUtility
 
     public static string GetIPAddress()
     {
-        return string.Empty;
+        var address = Dns.GetHostEntry(Dns.GetHostName()).AddressList.FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
+        return address == null ? string.Empty : address.ToString();
     }
 }

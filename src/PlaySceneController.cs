@@ -481,7 +481,7 @@ public class PlaySceneController : MonoBehaviour
         {
             _timeBarController.StopTimer();
             if (_multiplayerController != null)
-                _multiplayerController.SendEndLevelMessage(level, score, bonusTime);
+                _multiplayerController.SendEndLevelMessage(level, score, bonusTime, true);
             if (Level == 11)
             {
                 ShowVictoryLayer(score, bonusTime);

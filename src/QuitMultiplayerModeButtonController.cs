@@ -9,6 +9,11 @@ public class QuitMultiplayerModeButtonController : BaseButtonController
     protected override void OnButtonClicked()
     {
         base.OnButtonClicked();
+        var multiplayerController = FindObjectOfType<MultiplayerController>();
+        if (NeedSendLeaveMessage)
+            multiplayerController.SendLeaveMessage();
+        multiplayerController.StopAllConnections();
+        Destroy(transform.root.gameObject);
         var playScene = FindObjectOfType<PlaySceneController>();
         if (IsHost)
             playScene.ShowAndWarmUp();

@@ -10,6 +10,7 @@ public class ResumeButtonController : BaseButtonController
         {
             playSceneController.ResumeGame(false);
         }
+        Destroy(transform.root.gameObject);
         FindObjectOfType<EcoTools>().CloseBannerAds();
     }
 }

@@ -19,7 +19,7 @@ public static class Utility
     /// <param name="input"> Input long text</param>
     /// <param name="lineLength"> The width of the box</param>
     /// <returns></returns>
-    public static string SplitLineToFitWidth(string input, int lineLength)
+    public static string SplitLineToFitWidth(this string input, int lineLength)
     {
         var arr = input.Split(' ');
         var splitString = string.Empty;
@@ -51,7 +51,7 @@ public static class Utility
             string d = tempLine + ' ' + s;
             if (d.Length > lineLength)
             {
-                return tempLine;
+                return tempLine.TrimStart(' ');
             }
             else
             {
@@ -94,7 +94,7 @@ public static class Utility
         return destArray;
     }
 
-    public static int[,] Convert1DTo2DArray(List<int> src, int row, int col)
+    public static int[,] Convert1DTo2DArray(this List<int> src, int row, int col)
     {
         int[,] result = new int[row, col];
         for (int i = 0; i < row; ++i)

@@ -1,0 +1,16 @@
+public enum ProtocolCommand
+{
+    Scan,
+    Connect,
+    ConnectResponse,
+    Touching,
+    TouchResponse,
+    DestroyMatchedPokemon,
+    Paused,
+    Resume,
+    Continue,
+    EndLevel,
+    Ping,
+    Leave,
+    Ack
+}

@@ -1,0 +1,10 @@
+// Stands in for Eppy's Tuple, handing on to System.Tuple.
+namespace Eppy
+{
+    public class Tuple<T1, T2> : System.Tuple<T1, T2>
+    {
+        public Tuple(T1 item1, T2 item2) : base(item1, item2)
+        {
+        }
+    }
+}

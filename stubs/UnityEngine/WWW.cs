@@ -1,0 +1,18 @@
+// Stands in for UnityEngine.WWW: there is no network here, so every request answers with an error.
+namespace UnityEngine
+{
+    public sealed class WWW
+    {
+        public WWW(string url)
+        {
+            error = "No network to fetch " + url;
+        }
+
+        public string error { get; private set; }
+
+        public Texture2D texture
+        {
+            get { return null; }
+        }
+    }
+}
