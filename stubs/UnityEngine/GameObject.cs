@@ -28,7 +28,7 @@ namespace UnityEngine
             get { return this; }
         }
 
-        public bool activeSelf
+        internal bool activeSelf
         {
             get { return _activeSelf; }
         }
