@@ -42,7 +42,7 @@ public class GameFlowTests
             session.Load("MenuScene");
             File.WriteAllText(session.SavePath, string.Empty);
             session.Click("PlayNowButton");
-            Assert.Equal("MenuScene", Application.loadedLevelName);
+            Assert.NotNull(session.Find("LoadSavedPopup(Clone)"));
             session.Click("ContinueButton");
             Assert.Equal("PlayScene", Application.loadedLevelName);
 
