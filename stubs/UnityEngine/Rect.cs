@@ -1,17 +1,13 @@
-// Stands in for UnityEngine.Rect.
+// Stands in for UnityEngine.Rect: only its size is read.
 namespace UnityEngine
 {
     public struct Rect
     {
-        public float x;
-        public float y;
         public float width;
         public float height;
 
         public Rect(float x, float y, float width, float height)
         {
-            this.x = x;
-            this.y = y;
             this.width = width;
             this.height = height;
         }
