@@ -142,6 +142,7 @@ public class PlaySceneController : MonoBehaviour
         BackgroundFolder = BackgroundFolders[Random.Range(0, BackgroundFolders.Count)];
 
         GetControllers();
+        CheckBackgroundMusic();
         ShowMenu();
         InitPool((_pokeMapHeight - 2) * (_pokeMapWidth - 2));
         ConfigCameraAndBackground();
@@ -728,9 +729,9 @@ public class PlaySceneController : MonoBehaviour
                     _scoreAreaController.Score = data.Score;
                     if (_zeroCount == _pokeMapHeight*_pokeMapWidth)
                     {
-                        Level++;
+                        Level = Level == 11 ? 1 : Level + 1;
                         GameObject.Find("Level").GetComponent<TextMesh>().text = "Level " + Level;
-                        _rebornController.RebornCount++;
+                        _rebornController.RebornCount = Level == 1 ? 10 : _rebornController.RebornCount + 1;
                         GenerateMap();
                         _timeBarController.ResetTime();
                     }

@@ -6,6 +6,7 @@ public class SoundButtonController : ToggleButtonController
     // Use this for initialization
     private void Start()
     {
+        SettingsManager.LoadSetting();
         if (IsMusic)
         {
             if (!SettingsManager.BackgroundMusicSetting)

@@ -52,10 +52,11 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void PlaySceneStartsOnStartLayer()
+    public void PlaySceneStartsOnStartLayerWithTheMusic()
     {
-        using (var session = Session.Play())
+        using (var session = new Session())
         {
+            Assert.Contains("Music: play", Session.Output(() => session.Load("PlayScene")));
             Assert.NotNull(session.Find("StartLayer(Clone)"));
             Assert.Null(session.Find("StartLayerWithContinue(Clone)"));
             Assert.Empty(session.Blocks());
@@ -141,6 +142,11 @@ public class GameFlowTests
             session.Game.Level = 11;
             session.ClearBoard();
             Assert.NotNull(session.Find("VictoryLayer(Clone)"));
+
+            new Session(session.DataPath).Load("PlayScene");
+            session.Click("ContinueButton");
+            Assert.Equal("Level 1", Text("Level"));
+            Assert.Equal(10, Reborns());
         }
     }
 
@@ -258,7 +264,11 @@ public class GameFlowTests
             Assert.Equal(-0.39f, session.Find("SettingLayer(Clone)").transform.Find("MusicButton").Find("Foreground").localPosition.x, 2);
             session.Click("CloseButton");
 
-            new Session(session.DataPath).Load("PlayScene");
+            new Session(session.DataPath).Load("MenuScene");
+            session.Click("SettingButton");
+            Assert.All(new[] { "MusicButton", "SoundButton" }, b => Assert.Equal(-0.39f, session.Find(b).transform.Find("Foreground").localPosition.x, 2));
+
+            Assert.DoesNotContain("Music: play", Session.Output(() => new Session(session.DataPath).Load("PlayScene")));
             Assert.False(SettingsManager.BackgroundMusicSetting);
             Assert.False(SettingsManager.SoundEffectSetting);
             Assert.Equal("SoundOff", session.Find("SoundEffectButton").GetComponent<SpriteRenderer>().sprite.name);
