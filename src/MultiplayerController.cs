@@ -66,6 +66,7 @@ public class MultiplayerController : MonoBehaviour
     public void InitUdpReceiver()
     {
         StopAllConnections();
+        _sceneManager.DestroyCurrentPopup();
         _nextWaitingTimeOut = Time.time + WaitingTimeOutInterval;
 
         EnableMultiplayerMode = true;
@@ -91,6 +92,7 @@ public class MultiplayerController : MonoBehaviour
         }
 
         
+        _nextWaitingTimeOut = Time.time + WaitingTimeOutInterval;
         try
         {
             _tcpMember.Init(_remoteIpAddress, this);

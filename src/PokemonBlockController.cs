@@ -126,6 +126,8 @@ public class PokemonBlockController : MonoBehaviour
     public void ResetPokemonState()
     {
         _backgroundSpriteRenderer.sprite = _normalBackgroundlSprite;
+        _bottomSpriteRenderer.sprite = _normalBottomSprite;
+        _rightSpriteRenderer.sprite = _normalRightSprite;
         _isTouch = false;
         _isRemoteTouch = false;
     }

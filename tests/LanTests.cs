@@ -22,6 +22,7 @@ public class LanTests
             {
                 udp.Client.ReceiveTimeout = 5000;
                 session.Click("HostButton");
+                session.Click("HostButton");
                 Assert.NotNull(session.Find("WaitingPopup(Clone)"));
                 var sender = new IPEndPoint(IPAddress.Any, 0);
                 var scan = JSON.Parse(Encoding.UTF8.GetString(udp.Receive(ref sender)));
@@ -45,6 +46,16 @@ public class LanTests
                 Assert.Equal(new[] { pair[1].X, pair[1].Y }, new[] { matched[1]["Row"].AsInt, matched[1]["Col"].AsInt });
                 session.Step(0.3f);
                 Assert.All(pair, p => Assert.Equal(0, session.Map[p.X, p.Y]));
+
+                pair = session.FindPair(false);
+                peer.Send(MessageBuilder.BuildTouchMessage(pair[0].X, pair[0].Y, true));
+                Assert.True(session.WaitFor(() => Session.Sprite(session.Block(pair[0])) == "Grey/normal"));
+                peer.Send(MessageBuilder.BuildTouchMessage(pair[1].X, pair[1].Y, true));
+                Assert.NotNull(peer.Receive(session, ProtocolCommand.DestroyMatchedPokemon));
+                var sprites = pair.Select(p => session.Block(p).transform.Find("Background"))
+                    .SelectMany(b => new[] { b, b.Find("Bottom"), b.Find("Right") })
+                    .Select(t => t.GetComponent<SpriteRenderer>().sprite.name);
+                Assert.DoesNotContain(sprites, s => s.StartsWith("Grey"));
 
                 peer.Send(MessageBuilder.BuildLeaveGameMessage());
                 Assert.True(session.WaitFor(() => session.Find("StartLayerWithContinue(Clone)") != null));
@@ -94,7 +105,7 @@ public class LanTests
         }
     }
 
-    // The host's side, for a client test: invites by UDP, accepts the client and deals it a Normal board.
+    // The host's side, for a client test: invites by UDP, accepts the client, who has not pressed Join, and deals it a Normal board.
     private sealed class Host : System.IDisposable
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, NetworkUtility.TCPPort);
@@ -110,7 +121,6 @@ public class LanTests
             var scan = MessageBuilder.BuildScanMessage();
             scan["IPAddress"] = "127.0.0.1";
             var data = Encoding.UTF8.GetBytes(scan.ToString());
-            session.Click("JoinButton");
             using (var udp = new UdpClient())
             {
                 Assert.True(session.WaitFor(() =>
