@@ -125,11 +125,8 @@ public class PokemonBlockController : MonoBehaviour
 
     public void ResetPokemonState()
     {
-        _backgroundSpriteRenderer.sprite = _normalBackgroundlSprite;
-        _bottomSpriteRenderer.sprite = _normalBottomSprite;
-        _rightSpriteRenderer.sprite = _normalRightSprite;
+        ResetRemotePokemonState();
         _isTouch = false;
-        _isRemoteTouch = false;
     }
 
     public void ResetRemotePokemonState()
