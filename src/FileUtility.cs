@@ -21,7 +21,7 @@ public static class FileUtility
         }
         catch (Exception)
         {
-            result = string.Empty;
+            throw;
         }
 
         return result;
@@ -46,7 +46,7 @@ public static class FileUtility
         }
         catch (Exception)
         {
-            return null;
+            throw;
         }
     }
 
@@ -62,6 +62,7 @@ public static class FileUtility
         }
         catch (Exception)
         {
+            throw;
         }
     }
 }

@@ -104,6 +104,7 @@ public class MultiplayerController : MonoBehaviour
             _sceneManager.DestroyCurrentPopup();
             _playSceneController.ReturnToMenu();
             StopAllConnections();
+            return;
         }
        
         EnableMultiplayerMode = true;

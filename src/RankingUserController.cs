@@ -42,7 +42,7 @@ public class RankingUserController : MonoBehaviour
         }
         else
         {
-            var color = new Color(244, 232, 0, 255);
+            var color = new Color(244 / 255f, 232 / 255f, 0, 1);
             if (_rankingTextMesh != null)
                 _rankingTextMesh.color = color;
             _userameTextMesh.color = color;
@@ -66,5 +66,7 @@ public class RankingUserController : MonoBehaviour
         {
             print("Download facebook image fail with url: " + url);
         }
+
+        request.Dispose();
     }
 }

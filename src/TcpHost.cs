@@ -64,9 +64,13 @@ public class TcpHost : MonoBehaviour
 
     private void Update()
     {
-        if (_responseMesssage.Any())
+        if (_responseMesssage.Count > 0)
         {
-            string resultResponse = _responseMesssage.Dequeue();
+            string resultResponse;
+            lock (_responseMesssage)
+            {
+                resultResponse = _responseMesssage.Dequeue();
+            }
 
             PrintOut("TCP host: " + resultResponse);
 
@@ -151,9 +155,17 @@ public class TcpHost : MonoBehaviour
                 if (_reader != null)
                 {
                     string data = _reader.ReadLine();
+                    if (data == null)
+                    {
+                        throw new EndOfStreamException();
+                    }
+
                     if (!string.IsNullOrEmpty(data))
                     {
-                        _responseMesssage.Enqueue(data);
+                        lock (_responseMesssage)
+                        {
+                            _responseMesssage.Enqueue(data);
+                        }
                     }
                 }
             }
@@ -161,7 +173,7 @@ public class TcpHost : MonoBehaviour
         catch (Exception ex)
         {
             Debug.Log("Tcp host read error:" + ex.Message);
-            if (ex.Message == "Read failure")
+            if (IsRunning)
             {
                 Loom.QueueOnMainThread(() =>
                 {
@@ -192,7 +204,7 @@ public class TcpHost : MonoBehaviour
         catch (Exception ex)
         {
             Debug.Log("Tcp host write error:" + ex.Message);
-            if (ex.Message == "Write failure")
+            if (IsRunning)
             {
                 Loom.QueueOnMainThread(() =>
                 {
@@ -232,7 +244,10 @@ public class TcpHost : MonoBehaviour
             _listener.Stop();
         }
 
-        _thread.Join(500);
+        if (_thread != Thread.CurrentThread)
+        {
+            _thread.Join(500);
+        }
 
         {
             try
@@ -266,7 +281,7 @@ public class TcpHost : MonoBehaviour
         _networkStream = null;
         _socket = null;
 
-        if (_thread != null && _thread.IsAlive)
+        if (_thread != null && _thread.IsAlive && _thread != Thread.CurrentThread)
         {
             _thread.Abort();
         }
@@ -288,7 +303,10 @@ public class TcpHost : MonoBehaviour
             if (_multiplayerController != null)
             {
                 _sentMessage.Clear();
-                _responseMesssage.Clear();
+                lock (_responseMesssage)
+                {
+                    _responseMesssage.Clear();
+                }
 
                 _multiplayerController.SendSynchronizeMessage();
             }

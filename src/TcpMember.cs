@@ -65,7 +65,11 @@ public class TcpMember : MonoBehaviour
     {
         if (_responseMesssage.Count > 0)
         {
-            string resultResponse = _responseMesssage.Dequeue();
+            string resultResponse;
+            lock (_responseMesssage)
+            {
+                resultResponse = _responseMesssage.Dequeue();
+            }
 
             _multiplayerController.HandleMessage(resultResponse);
 
@@ -136,10 +140,17 @@ public class TcpMember : MonoBehaviour
                 if (_reader != null)
                 {
                     string data = _reader.ReadLine();
+                    if (data == null)
+                    {
+                        throw new EndOfStreamException();
+                    }
 
                     if (!string.IsNullOrEmpty(data))
                     {
-                        _responseMesssage.Enqueue(data);
+                        lock (_responseMesssage)
+                        {
+                            _responseMesssage.Enqueue(data);
+                        }
                     }
                 }
             }
@@ -147,7 +158,7 @@ public class TcpMember : MonoBehaviour
         catch (Exception ex)
         {
             Debug.Log("TcpClient read error: " + ex.Message);
-            if (ex.Message == "Read failure")
+            if (IsRunning)
             {
                 Loom.QueueOnMainThread(() =>
                 {
@@ -178,7 +189,7 @@ public class TcpMember : MonoBehaviour
         catch (Exception ex)
         {
             Debug.Log("TcpClient write error: " + ex.Message);
-            if (ex.Message == "Write failure")
+            if (IsRunning)
             {
                 Loom.QueueOnMainThread(() =>
                 {
@@ -202,9 +213,12 @@ public class TcpMember : MonoBehaviour
 
         IsRunning = false;
 
-        _thread.Join(500);
+        if (_thread != Thread.CurrentThread)
+        {
+            _thread.Join(500);
+        }
 
-        if (_thread != null && _thread.IsAlive)
+        if (_thread != null && _thread.IsAlive && _thread != Thread.CurrentThread)
         {
             _thread.Abort();
         }
@@ -248,7 +262,10 @@ public class TcpMember : MonoBehaviour
 
             if (_multiplayerController != null)
             {
-                _responseMesssage.Clear();
+                lock (_responseMesssage)
+                {
+                    _responseMesssage.Clear();
+                }
                 _sentMessage.Clear();
 
                 SendString(MessageBuilder.BuildSynchronizeInfoMessage());

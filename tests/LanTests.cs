@@ -65,6 +65,25 @@ public class LanTests
     }
 
     [Fact]
+    public void HostPausedReturnsToItsMenuAtOnceWhenTheOtherPlayerHangsUp()
+    {
+        using (var session = Session.Play(Mode.Normal))
+        {
+            session.Step(0.2f);
+            session.Click("HostButton");
+            using (var peer = new Peer(new TcpClient(NetworkUtility.GetIPAddress(), NetworkUtility.TCPPort)))
+            {
+                peer.Send(MessageBuilder.BuildSynchronizeInfoMessage());
+                Assert.NotNull(peer.Receive(session, ProtocolCommand.ConnectResponse));
+                session.Step();
+                session.Click("PauseButton");
+                Assert.NotNull(session.Find("PauseMultiplayer(Clone)"));
+            }
+            Assert.True(session.WaitFor(() => session.Find("StartLayer(Clone)") != null));
+        }
+    }
+
+    [Fact]
     public void ClientJoinsFollowsTheHostAndIsKickedBySilence()
     {
         using (var session = Session.Play())
@@ -87,6 +106,50 @@ public class LanTests
             session.Step(5.5f);
             Assert.NotNull(session.Find("KickedPopup(Clone)"));
         }
+    }
+
+    [Fact]
+    public void ClientIsKickedAtOnceAndHangsUpTooWhenTheHostHangsUp()
+    {
+        using (var session = Session.Play())
+        using (var host = new Host())
+        using (var peer = host.Join(session))
+        {
+            peer.Hangup();
+            Assert.True(session.WaitFor(() => session.Find("KickedPopup(Clone)") != null));
+            Assert.True(session.WaitFor(() => peer.Closed));
+        }
+    }
+
+    [Fact]
+    public void AcceptingTheInviteOfAHostThatHasGoneLeavesASinglePlayerGame()
+    {
+        using (var session = Session.Play(Mode.Normal))
+        {
+            session.Match(session.FindPair(true));
+            Invite(session);
+            session.Click("AcceptButton");
+            session.Click("ContinueButton");
+            session.Click("PauseButton");
+            Assert.NotNull(session.Find("PauseLayer(Clone)"));
+        }
+    }
+
+    // Sends the host's UDP invitation from this machine until the invite popup shows, and lets the last copy arrive.
+    private static void Invite(Session session)
+    {
+        var scan = MessageBuilder.BuildScanMessage();
+        scan["IPAddress"] = "127.0.0.1";
+        var data = Encoding.UTF8.GetBytes(scan.ToString());
+        using (var udp = new UdpClient())
+        {
+            Assert.True(session.WaitFor(() =>
+            {
+                udp.Send(data, data.Length, "127.0.0.1", NetworkUtility.UDPPort);
+                return session.Find("InvitePopup(Clone)") != null;
+            }));
+        }
+        session.Step();
     }
 
     [Fact]
@@ -118,17 +181,7 @@ public class LanTests
 
         public Peer Join(Session session)
         {
-            var scan = MessageBuilder.BuildScanMessage();
-            scan["IPAddress"] = "127.0.0.1";
-            var data = Encoding.UTF8.GetBytes(scan.ToString());
-            using (var udp = new UdpClient())
-            {
-                Assert.True(session.WaitFor(() =>
-                {
-                    udp.Send(data, data.Length, "127.0.0.1", NetworkUtility.UDPPort);
-                    return session.Find("InvitePopup(Clone)") != null;
-                }));
-            }
+            Invite(session);
             session.Click("AcceptButton");
             var peer = new Peer(_listener.AcceptTcpClient());
             Assert.NotNull(peer.Receive(session, ProtocolCommand.Connect));

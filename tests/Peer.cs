@@ -42,6 +42,12 @@ public sealed class Peer : IDisposable
         get { return _lines.IsCompleted; }
     }
 
+    // Ends this side's sending, as a peer whose game has closed, and goes on reading until the game closes too.
+    public void Hangup()
+    {
+        _client.Client.Shutdown(SocketShutdown.Send);
+    }
+
     public void Send(JSONClass message)
     {
         message["PacketID"].AsInt = ++_packetID;

@@ -108,7 +108,7 @@ public class PublicCallTests
             Assert.Contains("Download facebook image fail", output);
 
             ranking.SetInfo(0, "42", "Bob", 10);
-            Assert.Equal(new Color(244, 232, 0, 255), user.transform.Find("Name").GetComponent<TextMesh>().color);
+            Assert.Equal(new Color(244 / 255f, 232 / 255f, 0, 1), user.transform.Find("Name").GetComponent<TextMesh>().color);
         }
     }
 
@@ -125,14 +125,15 @@ public class PublicCallTests
     }
 
     [Fact]
-    public void FileUtilityReadsWhatItWroteAndNothingOfAMissingFile()
+    public void FileUtilityReadsWhatItWroteAndFailsOnAMissingFile()
     {
         var path = Path.GetTempFileName();
         FileUtility.WriteAllText(path, "first\nsecond");
         Assert.Equal("first\nsecond", FileUtility.ReadAllText(path));
         Assert.Equal(new[] { "first", "second" }, FileUtility.ReadAllLines(path));
         File.Delete(path);
-        Assert.Equal(string.Empty, FileUtility.ReadAllText(path));
-        Assert.Null(FileUtility.ReadAllLines(path));
+        Assert.Throws<FileNotFoundException>(() => FileUtility.ReadAllText(path));
+        Assert.Throws<FileNotFoundException>(() => FileUtility.ReadAllLines(path));
+        Assert.Throws<DirectoryNotFoundException>(() => FileUtility.WriteAllText(Path.Combine(path, "file"), "first"));
     }
 }

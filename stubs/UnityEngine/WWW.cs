@@ -1,7 +1,9 @@
 // Stands in for UnityEngine.WWW: there is no network here, so every request answers with an error.
+using System;
+
 namespace UnityEngine
 {
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         public WWW(string url)
         {
@@ -13,6 +15,10 @@ namespace UnityEngine
         public Texture2D texture
         {
             get { return null; }
+        }
+
+        public void Dispose()
+        {
         }
     }
 }
