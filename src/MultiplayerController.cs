@@ -271,13 +271,13 @@ public class MultiplayerController : MonoBehaviour
         {
             JSONNode jsonObject = JSON.Parse(message);
 
-            int messageType = jsonObject["Type"].AsInt;
+            int messageType = jsonObject[NetworkMessageJsonPropertyName.MessageType].AsInt;
             
-            if (jsonObject["PacketID"] != null)
+            if (jsonObject[NetworkMessageJsonPropertyName.PacketID] != null)
             {
                 if (IsHost && _tcpHost.IsRunning)
                 {
-                    if (!_tcpHost.IsNextReceivePacketID(jsonObject["PacketID"].AsInt))
+                    if (!_tcpHost.IsNextReceivePacketID(jsonObject[NetworkMessageJsonPropertyName.PacketID].AsInt))
                     {
                         SendSynchronizeMessage();
                         return;
@@ -285,7 +285,7 @@ public class MultiplayerController : MonoBehaviour
                 }
                 else if (!IsHost && _tcpMember.IsRunning)
                 {
-                    if (!_tcpMember.IsNextReceivePacketID(jsonObject["PacketID"].AsInt))
+                    if (!_tcpMember.IsNextReceivePacketID(jsonObject[NetworkMessageJsonPropertyName.PacketID].AsInt))
                     {
                         _tcpMember.SendString(MessageBuilder.BuildSynchronizeInfoMessage());
                         return;

@@ -9,7 +9,7 @@ public class PlayNowButtonController : BaseButtonController
     {
         base.OnButtonClicked();
 
-        string saveGamePath = PathUtility.Combine(Application.persistentDataPath, "SaveGame.txt");
+        string saveGamePath = PathUtility.Combine(Application.persistentDataPath, PlaySceneController.SaveFileName);
 
         if (File.Exists(saveGamePath))
         {

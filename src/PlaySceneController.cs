@@ -580,16 +580,16 @@ public class PlaySceneController : MonoBehaviour
 
         if (CurrentGameMode == GameModeEnum.Normal)
         {
-            _pokeMapHeight = 9;
-            _pokeMapWidth = 18;
+            _pokeMapHeight = NormalMapHeight;
+            _pokeMapWidth = NormalMapWidth;
             var widthScale = width/(BlockWidth*(NormalMapWidth - 1));
             var heightScale = height*(0.8f)/((_pokeMapHeight - 2)*pokemonBlockSideLength);
             _blockScale = Math.Min(widthScale, heightScale);
         }
         else
         {
-            _pokeMapHeight = 11;
-            _pokeMapWidth = 18;
+            _pokeMapHeight = HardMapHeight;
+            _pokeMapWidth = HardMapWidth;
             var widthScale = width/(BlockWidth*(HardMapWidth - 2));
             var heightScale = height*(0.85f)/((_pokeMapHeight - 2)*pokemonBlockSideLength);
             _blockScale = Math.Min(widthScale, heightScale);
@@ -731,7 +731,7 @@ public class PlaySceneController : MonoBehaviour
                     {
                         Level = Level == 11 ? 1 : Level + 1;
                         GameObject.Find("Level").GetComponent<TextMesh>().text = "Level " + Level;
-                        _rebornController.RebornCount = Level == 1 ? 10 : _rebornController.RebornCount + 1;
+                        _rebornController.RebornCount = Level == 1 ? RebornController.DefaultRebornCount : _rebornController.RebornCount + 1;
                         GenerateMap();
                         _timeBarController.ResetTime();
                     }
@@ -925,7 +925,7 @@ public class PlaySceneController : MonoBehaviour
         if (Level == 11)
         {
             Level = 1;
-            _rebornController.RebornCount = 10;
+            _rebornController.RebornCount = RebornController.DefaultRebornCount;
         }
         else
         {
@@ -947,7 +947,7 @@ public class PlaySceneController : MonoBehaviour
     {
         Level = 1;
         GameObject.Find("Level").GetComponent<TextMesh>().text = "Level " + Level;
-        _rebornController.RebornCount = 10;
+        _rebornController.RebornCount = RebornController.DefaultRebornCount;
         _scoreAreaController.ResetScore();
     }
 

@@ -76,7 +76,7 @@ public class TcpHost : MonoBehaviour
 
             _multiplayerController.HandleMessage(resultResponse);
 
-            _nextTimeoutCheck = Time.time + 5f;
+            _nextTimeoutCheck = Time.time + MultiplayerController.TimeOutCheckInterval;
         }
 
         if (IsRunning && _writer != null && Time.time > _nextSendPingMessage)
@@ -111,7 +111,7 @@ public class TcpHost : MonoBehaviour
         }
 
         IPAddress ipAddr = IPAddress.Parse(ipAddress);
-        _listener = new TcpListener(ipAddr, 22085) { ExclusiveAddressUse = false };
+        _listener = new TcpListener(ipAddr, NetworkUtility.TCPPort) { ExclusiveAddressUse = false };
         _listener.Start();
 
         CanSendMessage = true;
@@ -147,7 +147,7 @@ public class TcpHost : MonoBehaviour
 
                     Loom.QueueOnMainThread(() =>
                     {
-                        _nextTimeoutCheck = 5f + Time.time;
+                        _nextTimeoutCheck = MultiplayerController.TimeOutCheckInterval + Time.time;
                         GetNextTimeSendPingMessage();
                     });
                 }
@@ -193,7 +193,7 @@ public class TcpHost : MonoBehaviour
         {
             if (IsRunning && _writer != null)
             {
-                message["PacketID"].AsInt = PacketID;
+                message[NetworkMessageJsonPropertyName.PacketID].AsInt = PacketID;
                 _writer.WriteLine(message.ToString());
                 PacketID++;
                 print("TCP host send: " + message.ToString());
@@ -222,7 +222,7 @@ public class TcpHost : MonoBehaviour
 
     private void GetNextTimeSendPingMessage()
     {
-        _nextSendPingMessage = Time.time + 2f;
+        _nextSendPingMessage = Time.time + MultiplayerController.PingMesssageInterval;
     }
 
     private void OnApplicationQuit()
@@ -292,7 +292,7 @@ public class TcpHost : MonoBehaviour
 
     public void HandleAckMessage(JSONNode jsonObject)
     {
-        int id = jsonObject["PacketID"].AsInt;
+        int id = jsonObject[NetworkMessageJsonPropertyName.PacketID].AsInt;
         _retryCount = 0;
         if (id != PacketID)
         {

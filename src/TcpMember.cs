@@ -75,7 +75,7 @@ public class TcpMember : MonoBehaviour
 
             PrintOut("TCP member message: " + resultResponse);
 
-            _nextTimeoutCheck = Time.time + 5f;
+            _nextTimeoutCheck = Time.time + MultiplayerController.TimeOutCheckInterval;
         }
 
         if (IsRunning && Time.time > _nextSendPingMessage)
@@ -109,12 +109,12 @@ public class TcpMember : MonoBehaviour
         }
 
         _client = new TcpClient();
-        _client.Connect(ipAd, 22085);
+        _client.Connect(ipAd, NetworkUtility.TCPPort);
         _reader = new StreamReader(_client.GetStream());
         _writer = new StreamWriter(_client.GetStream()) { AutoFlush = true };
 
-        _nextSendPingMessage = Time.time + 2f;
-        _nextTimeoutCheck = 5f + Time.time;
+        _nextSendPingMessage = Time.time + MultiplayerController.PingMesssageInterval;
+        _nextTimeoutCheck = MultiplayerController.TimeOutCheckInterval + Time.time;
         IsRunning = true;
         PacketID = 1;
         _lastPacketID = 0;
@@ -178,12 +178,12 @@ public class TcpMember : MonoBehaviour
         {
             if (IsRunning && _writer != null)
             {
-                message["PacketID"].AsInt = PacketID;
+                message[NetworkMessageJsonPropertyName.PacketID].AsInt = PacketID;
                 _writer.WriteLine(message.ToString());
                 PacketID++;
                 print("TCP client send: " + message);
 
-                _nextSendPingMessage = Time.time + 2f;
+                _nextSendPingMessage = Time.time + MultiplayerController.PingMesssageInterval;
             }
         }
         catch (Exception ex)
@@ -252,7 +252,7 @@ public class TcpMember : MonoBehaviour
 
     public void HandleAckMessage(JSONNode jsonObject)
     {
-        int id = jsonObject["PacketID"].AsInt;
+        int id = jsonObject[NetworkMessageJsonPropertyName.PacketID].AsInt;
         _retryCount = 0;
         if (id != PacketID)
         {

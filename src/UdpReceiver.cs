@@ -34,7 +34,7 @@ public class UdpReceiver : MonoBehaviour
 
     private void ReceiveData()
     {
-        _udpClient = new UdpClient(22985);
+        _udpClient = new UdpClient(NetworkUtility.UDPPort);
         while (_isRunning)
         {
             try
