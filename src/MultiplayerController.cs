@@ -348,7 +348,7 @@ public class MultiplayerController : MonoBehaviour
         if (!IsHost)
         {
             _sceneManager.InstantiatePopup(InvitePopup, -6.0f);
-            _remoteIpAddress = (string) jsonObject[NetworkMessageJsonPropertyName.IPAddress];
+            _remoteIpAddress = jsonObject[NetworkMessageJsonPropertyName.IPAddress];
         }
     }
 
@@ -409,10 +409,10 @@ public class MultiplayerController : MonoBehaviour
     {
         bool fromHost = jsonObject[NetworkMessageJsonPropertyName.FromHost].AsBool;
 
-        Point pokemonPpos1 = new Point((int)jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][0].AsObject[NetworkMessageJsonPropertyName.Row].AsInt,
-                    (int)jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][0].AsObject[NetworkMessageJsonPropertyName.Column].AsInt);
-        Point pokemonPpos2 = new Point((int)jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][1].AsObject[NetworkMessageJsonPropertyName.Row].AsInt,
-                    (int)jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][1].AsObject[NetworkMessageJsonPropertyName.Column].AsInt);
+        Point pokemonPpos1 = new Point(jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][0].AsObject[NetworkMessageJsonPropertyName.Row].AsInt,
+                    jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][0].AsObject[NetworkMessageJsonPropertyName.Column].AsInt);
+        Point pokemonPpos2 = new Point(jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][1].AsObject[NetworkMessageJsonPropertyName.Row].AsInt,
+                    jsonObject[NetworkMessageJsonPropertyName.MatchedPokemon][1].AsObject[NetworkMessageJsonPropertyName.Column].AsInt);
 
 
         _playSceneController.CheckTouchedPokemonFromHost(pokemonPpos1, pokemonPpos2, fromHost);

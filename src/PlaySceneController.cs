@@ -701,12 +701,10 @@ public class PlaySceneController : MonoBehaviour
         {
             try
             {
-                FileStream file = null;
-                using (file = File.Open(fullPath, FileMode.Open))
+                using (var file = File.Open(fullPath, FileMode.Open))
                 using (var reader = new BinaryReader(file))
                 {
-                    SaveGameState data = null;
-                    data = ReadSaveGameState(reader);
+                    var data = ReadSaveGameState(reader);
                     if (data == null)
                         return false;
                     if (data.Time <= 0)
@@ -1078,9 +1076,8 @@ public class PlaySceneController : MonoBehaviour
 
     private void DrawConnectedLine(List<Point> linePoints, bool useGreyLine=false)
     {
-        List<Point> connectedLinePoints;
         //Del corner points to draw straight line
-        connectedLinePoints = new List<Point> {linePoints[0], linePoints[1]};
+        var connectedLinePoints = new List<Point> {linePoints[0], linePoints[1]};
         var isVertical = linePoints[0].X == linePoints[1].X;
         for (var i = 2; i < linePoints.Count; i++)
         {
@@ -1830,13 +1827,13 @@ public class PlaySceneController : MonoBehaviour
     private GameObject GetPokemon()
     {
         foreach (var go in _pokemonPool)
-            if (!go.gameObject.activeInHierarchy)
+            if (!go.activeInHierarchy)
             {
                 go.SetActive(true);
                 return go;
             }
         var gameObject = InitPokemon();
-        gameObject.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         return gameObject;
     }
 

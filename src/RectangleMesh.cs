@@ -83,7 +83,6 @@ public class RectangleMesh : MonoBehaviour
 			_mMeshFilter = GetComponent<MeshFilter>();
 		}
 		_mMeshFilter.mesh = _mMesh;
-		var mesh = _mMeshFilter.mesh;
 
 		_mMeshFilter.mesh.RecalculateNormals();
 	}

@@ -38,7 +38,7 @@ public class SceneManager : MonoBehaviour
     {
         if (_currentNotification == null)
         {
-            _currentNotification = Instantiate(Notification, new Vector3(0, 5.5f, -6), Quaternion.identity) as GameObject;
+            _currentNotification = Instantiate(Notification, new Vector3(0, 5.5f, -6), Quaternion.identity);
         }
         _listNotifcation.Enqueue(new Tuple<string, float>(content, duration));
     }
@@ -88,7 +88,7 @@ public class SceneManager : MonoBehaviour
         {
             return null;
         }
-        _currentPopup = Instantiate(popup, new Vector3(0, 0, depth), Quaternion.identity) as GameObject;
+        _currentPopup = Instantiate(popup, new Vector3(0, 0, depth), Quaternion.identity);
         return _currentPopup;
     }
 }

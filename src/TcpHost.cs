@@ -120,7 +120,6 @@ public class TcpHost : MonoBehaviour
         _lastPacketID = 0;
 
         _nextTimeoutCheck = float.MaxValue;
-        _nextTimeoutCheck = float.MaxValue;
 
         IsRunning = true;
         _responseMesssage.Clear();
@@ -249,28 +248,27 @@ public class TcpHost : MonoBehaviour
             _thread.Join(500);
         }
 
+        try
         {
-            try
+            if (_reader != null)
             {
-                if (_reader != null)
-                {
-                    _reader.Close();
-                }
-
-                if (_writer != null)
-                {
-                    _writer.Close();
-                }
-
-                if (_networkStream != null)
-                {
-                    _networkStream.Close();
-                }
+                _reader.Close();
             }
-            catch (Exception)
+
+            if (_writer != null)
             {
+                _writer.Close();
+            }
+
+            if (_networkStream != null)
+            {
+                _networkStream.Close();
             }
         }
+        catch (Exception)
+        {
+        }
+
         if (_socket != null)
         {
             _socket.Close();
