@@ -640,7 +640,7 @@ public class PlaySceneController : MonoBehaviour
             Level = Level,
             Map = _pokeMap,
             MapHeight = _pokeMapHeight,
-            MapWith = _pokeMapWidth,
+            MapWidth = _pokeMapWidth,
             BlockScale = _blockScale,
             NumberOfPokemonSpecies = _numberOfPokemonSpecies,
             RebornCount = _rebornController.RebornCount,
@@ -661,9 +661,9 @@ public class PlaySceneController : MonoBehaviour
     {
         writer.Write(data.Level);
         writer.Write(data.MapHeight);
-        writer.Write(data.MapWith);
+        writer.Write(data.MapWidth);
         for (var i = 0; i < data.MapHeight; i++)
-            for (var j = 0; j < data.MapWith; j++)
+            for (var j = 0; j < data.MapWidth; j++)
                 writer.Write(data.Map[i, j]);
         writer.Write(data.BlockScale);
         writer.Write(data.NumberOfPokemonSpecies);
@@ -679,11 +679,11 @@ public class PlaySceneController : MonoBehaviour
         {
             Level = reader.ReadInt32(),
             MapHeight = reader.ReadInt32(),
-            MapWith = reader.ReadInt32()
+            MapWidth = reader.ReadInt32()
         };
-        data.Map = new int[data.MapHeight, data.MapWith];
+        data.Map = new int[data.MapHeight, data.MapWidth];
         for (var i = 0; i < data.MapHeight; i++)
-            for (var j = 0; j < data.MapWith; j++)
+            for (var j = 0; j < data.MapWidth; j++)
                 data.Map[i, j] = reader.ReadInt32();
         data.BlockScale = reader.ReadSingle();
         data.NumberOfPokemonSpecies = reader.ReadInt32();
@@ -712,7 +712,7 @@ public class PlaySceneController : MonoBehaviour
 
                     _pokeMap = (int[,]) data.Map.Clone();
                     _pokeMapHeight = data.MapHeight;
-                    _pokeMapWidth = data.MapWith;
+                    _pokeMapWidth = data.MapWidth;
                     CalculateMapCenterParams();
                     CurrentGameMode = _pokeMapHeight == HardMapHeight ? GameModeEnum.Hard : GameModeEnum.Normal;
                     _blockScale = data.BlockScale;

@@ -30,7 +30,7 @@ public class SaveGameState
         set { _map = (int[,]) value.Clone(); }
     }
 
-    public int MapWith
+    public int MapWidth
     {
         get { return _mapWidth; }
         set { _mapWidth = value; }
