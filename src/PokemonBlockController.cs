@@ -34,8 +34,7 @@ public class PokemonBlockController : MonoBehaviour
         _rightSpriteRenderer = background.transform.Find("Right").GetComponent<SpriteRenderer>();
 
         var pokemon = transform.Find("Pokemon").gameObject;
-        var pokemonSpriteRenderer = pokemon.GetComponent<SpriteRenderer>();
-        _pokemonSpriteRenderer = pokemonSpriteRenderer;
+        _pokemonSpriteRenderer = pokemon.GetComponent<SpriteRenderer>();
     }
 
     private void Start()
