@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -11,17 +10,10 @@ public static class FileUtility
     {
         string result;
 
-        try
+        using (StreamReader stream = new StreamReader(filename))
         {
-            using (StreamReader stream = new StreamReader(filename))
-            {
-                result = stream.ReadToEnd();
-                stream.Close();
-            }
-        }
-        catch (Exception)
-        {
-            throw;
+            result = stream.ReadToEnd();
+            stream.Close();
         }
 
         return result;
@@ -29,40 +21,26 @@ public static class FileUtility
 
     public static List<string> ReadAllLines(string filename)
     {
-        try
-        {
-            List<string> result = new List<string>();
+        List<string> result = new List<string>();
 
-            using (StreamReader stream = new StreamReader(filename))
+        using (StreamReader stream = new StreamReader(filename))
+        {
+            string line;
+            while ((line = stream.ReadLine()) != null)
             {
-                string line;
-                while ((line = stream.ReadLine()) != null)
-                {
-                    result.Add(line);
-                }
+                result.Add(line);
             }
+        }
 
-            return result;
-        }
-        catch (Exception)
-        {
-            throw;
-        }
+        return result;
     }
 
     public static void WriteAllText(string path, string content)
     {
-        try
+        using (StreamWriter stream = File.CreateText(path))
         {
-            using (StreamWriter stream = File.CreateText(path))
-            {
-                stream.Write(content);
-                stream.Close();
-            }
-        }
-        catch (Exception)
-        {
-            throw;
+            stream.Write(content);
+            stream.Close();
         }
     }
 }
